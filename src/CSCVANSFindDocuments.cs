@@ -346,7 +346,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         {
             using (MemoryStream msOut = new MemoryStream())
             {
-                using (ZipFile zipStream = ZipFile.Read(Data))
+                using (ZipFile zipStream = ZipFile.Read(new MemoryStream(Data)))
                 {
                     ZipEntry z = zipStream[DocumentID];
                     z.Extract(msOut);

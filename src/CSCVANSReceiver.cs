@@ -356,7 +356,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         {
             using (MemoryStream MemoryStreamOut = new MemoryStream())
             {
-                using (ZipFile ZipStreamOut = ZipFile.Read(Data))
+                using (ZipFile ZipStreamOut = ZipFile.Read(new MemoryStream(Data)))
                 {
                     // The archive must hold an entry named exactly as the document ID; otherwise
                     // the indexer returns null and Extract throws, recorded as code 99.

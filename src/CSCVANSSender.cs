@@ -271,7 +271,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 // The Authorization header is added to the outgoing HTTP request by hand as well
                 // as being placed in ClientCredentials. The header only takes effect for calls
                 // made while the OperationContextScope created below is current.
-                string encodedCredentials = this.EncodeBasicAuthenticationCredentials(this.mUsername, this.mPassword);
+                string encodedCredentials = EncodeBasicAuthenticationCredentials(this.mUsername, this.mPassword);
                 OperationContextScope scope = new OperationContextScope(client.InnerChannel);
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
 
@@ -407,7 +407,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             return data;
         }
 
-        private string EncodeBasicAuthenticationCredentials(string username, string password)
+        internal static string EncodeBasicAuthenticationCredentials(string username, string password)
         {
 
             // Get the bytes of the username and password combination
@@ -424,7 +424,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         /// Produces a zip archive with one entry named after DocumentID, which lets the receiver
         /// find the entry by that name.
         /// </summary>
-        private byte[] CompressZIP(byte[] Data, string DocumentID)
+        internal static byte[] CompressZIP(byte[] Data, string DocumentID)
         {
             using (MemoryStream ms = new MemoryStream())
             {
@@ -441,7 +441,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         /// DocumentID is not used here, because gzip output carries no entry name. The GZipStream
         /// must be disposed before ToArray so the final block and trailer get flushed.
         /// </summary>
-        private byte[] CompressGZIP(byte[] Data, string DocumentID)
+        internal static byte[] CompressGZIP(byte[] Data, string DocumentID)
         {
             using (MemoryStream ms = new MemoryStream())
             {

@@ -66,6 +66,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             {
                 InstallDir = InstallDir.TrimEnd(charsToTrim);
             }
+            sGUID = Guid.NewGuid().ToString();
 
             MakeLogEntry(100, 1, TraceEventType.Information, @"Service starting. ClientVersion: " + ClientVersion
                 + " InstallDir: " + InstallDir, "Service Startup");
