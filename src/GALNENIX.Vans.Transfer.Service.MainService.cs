@@ -1218,9 +1218,9 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                             if (Instance.Security == null)
                             {
-                                CSCVANSInstance.Username = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultSecurity.Username);
-                                CSCVANSInstance.Password = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultSecurity.Password);
-                                CSCVANSInstance.Domain = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultSecurity.Domain);
+                                CSCVANSInstance.Username = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultSecurity.Username);
+                                CSCVANSInstance.Password = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultSecurity.Password);
+                                CSCVANSInstance.Domain = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultSecurity.Domain);
                             }
                             else
                             {
@@ -1242,17 +1242,17 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                             // Set proxy values if either default or instance proxy is not null.
 
-                            if (Instance.Proxy != null || myConfiguration.CSCVANSTransferSection.Outbound.DefaultProxy != null)
+                            if (Instance.Proxy != null || myConfiguration.CSCVANSTransferSection.Inbound.DefaultProxy != null)
                             {
                                 // Specifically set instance proxy if it is null, because we
                                 // checked above that the default proxy is not null.
 
                                 if (Instance.Proxy == null)
                                 {
-                                    CSCVANSInstance.ProxyURI = MakeURI(SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultProxy.URI));
-                                    CSCVANSInstance.ProxyUsername = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultProxy.Username);
-                                    CSCVANSInstance.ProxyPassword = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultProxy.Password);
-                                    CSCVANSInstance.ProxyDomain = SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultProxy.Domain);
+                                    CSCVANSInstance.ProxyURI = MakeURI(SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultProxy.URI));
+                                    CSCVANSInstance.ProxyUsername = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultProxy.Username);
+                                    CSCVANSInstance.ProxyPassword = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultProxy.Password);
+                                    CSCVANSInstance.ProxyDomain = SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultProxy.Domain);
                                 }
                                 else
                                 {
@@ -1463,7 +1463,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                             if (Instance.URI == null)
                             {
-                                CSCVANSInstance.DestinationURI = MakeURI(SetNull(myConfiguration.CSCVANSTransferSection.Inbound.DefaultURI.Value));
+                                CSCVANSInstance.DestinationURI = MakeURI(SetNull(myConfiguration.CSCVANSTransferSection.Outbound.DefaultURI.Value));
                             }
                             else
                             {
