@@ -11,7 +11,9 @@ namespace TransferServiceStandIn
     {
         public static ServiceHost Open(string Address, string MailboxRoot)
         {
-            ServiceHost host = new ServiceHost(new TransferService(MailboxRoot), new Uri(Address));
+            TransferService service = new TransferService(MailboxRoot);
+            ServiceHost host = new ServiceHost(service, new Uri(Address));
+            host.Description.Behaviors.Add(service);
             host.AddServiceEndpoint(typeof(ITransferService), new BasicHttpBinding() { MaxReceivedMessageSize = int.MaxValue }, "");
             host.Open();
             return host;

@@ -7,12 +7,15 @@ namespace TransferServiceStandIn
     using System.IO.Compression;
     using System.Linq;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    using System.ServiceModel.Description;
+    using System.ServiceModel.Dispatcher;
     using System.Xml;
     using Garvanex.WebEdi.Vans.Transfer.WebService;
     using Ionic.Zip;
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-    public class TransferService : ITransferService
+    public class TransferService : ITransferService, IServiceBehavior, IErrorHandler
     {
         private readonly string mMailboxRoot;
 
@@ -37,7 +40,7 @@ namespace TransferServiceStandIn
                 }
                 catch (XmlException ex)
                 {
-                    throw new FaultException("Document " + DocumentID + " is not well-formed XML: " + ex.Message);
+                    throw Refuse("Document " + DocumentID + " is not well-formed XML: " + ex.Message);
                 }
             }
             return "Document " + DocumentID + " is valid " + MessageType + ".";
@@ -68,7 +71,7 @@ namespace TransferServiceStandIn
             string path = Path.Combine(Mailbox(AuthID), DocumentID);
             if (!File.Exists(path))
             {
-                throw new FaultException("Document " + DocumentID + " is not in the mailbox of " + AuthID + ".");
+                throw Refuse("Document " + DocumentID + " is not in the mailbox of " + AuthID + ".");
             }
             byte[] document = File.ReadAllBytes(path);
             File.Delete(path);
@@ -118,6 +121,48 @@ namespace TransferServiceStandIn
                 }
                 return Data;
             }
+        }
+
+        /// <summary>
+        /// A fault that blames the request, the sender's fault.
+        /// </summary>
+        private static FaultException Refuse(string Reason)
+        {
+            return new FaultException(new FaultReason(Reason), FaultCode.CreateSenderFaultCode(null));
+        }
+
+        /// <summary>
+        /// Mono's dispatcher answers any exception with an internal fault; this hands a
+        /// FaultException on with its own code and reason instead, as WCF does.
+        /// </summary>
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            FaultException faultException = error as FaultException;
+            if (faultException != null)
+            {
+                fault = Message.CreateMessage(version, faultException.CreateMessageFault(), faultException.Action);
+            }
+        }
+
+        public bool HandleError(Exception error)
+        {
+            return false;
+        }
+
+        public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
+            foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
+            {
+                dispatcher.ErrorHandlers.Add(this);
+            }
+        }
+
+        public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, System.Collections.ObjectModel.Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+        {
+        }
+
+        public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
         }
 
         private string Mailbox(string CustomerID)
