@@ -7,16 +7,27 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
     public class StartStopTests
     {
         [Fact]
-        public void ValidConfigurationStartsBothTimersAndStopLogs102()
+        public void ValidConfigurationStartsBothTimersAndReturnsParkedFilesToInput()
         {
-            using (ServiceRun run = new ServiceRun())
+            Properties.Settings.Default["CleanInProcess"] = true;
+            try
             {
-                run.Configure(run.Instance("In", ""), run.Instance("Out", ""));
-                run.Start();
+                using (ServiceRun run = new ServiceRun())
+                {
+                    run.Configure(run.Instance("In", ""), run.Instance("Out", ""));
+                    run.Drop("Out", "Retry", "retry.txt", "");
+                    run.Drop("Out", "InProcess", "inprocess.txt", "");
+                    run.Start();
 
-                Assert.True(run.Logged(100) && run.Logged(101) && run.Logged(200) && run.Logged(300), run.Log);
-                run.Stop();
-                Assert.True(run.Logged(102), run.Log);
+                    Assert.True(run.Logged(100) && run.Logged(101) && run.Logged(200) && run.Logged(300), run.Log);
+                    Assert.Equal(new[] { "inprocess.txt", "retry.txt" }, ServiceRun.Files(run.Dir("Out", "Input")));
+                    run.Stop();
+                    Assert.True(run.Logged(102), run.Log);
+                }
+            }
+            finally
+            {
+                Properties.Settings.Default.Reload();
             }
         }
 
