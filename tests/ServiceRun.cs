@@ -62,15 +62,16 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
         }
 
         /// <summary>
-        /// Writes GARVANEX.config: both sections log in as Customer at the VANS stand-in, and the
-        /// outbound one routes to Customer's mailbox unless an instance says otherwise.
+        /// Writes GARVANEX.config: both sections log in as Customer at the VANS stand-in (inbound at
+        /// InboundUri), and the outbound one routes to Customer's mailbox unless an instance says
+        /// otherwise.
         /// </summary>
-        public void Configure(string InboundInstances, string OutboundInstances)
+        public void Configure(string InboundInstances, string OutboundInstances, string InboundUri = VansUri)
         {
             string defaults = "<Schedule Interval=\"1\" /><DefaultCustomerIdentification Type=\"ZZ\" Identification=\"" + Customer + "\" />"
                 + "<DefaultSecurity Username=\"" + Customer + "\" Password=\"secret\" Domain=\"null\" /><DefaultURI>" + VansUri + "</DefaultURI>";
             WriteConfig("<?xml version=\"1.0\"?><GARVANEXConfiguration xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"System/GARVANEX.xsd\">"
-                + "<CSCVANSTransferSection><Inbound>" + defaults + "<InboundInstances>" + InboundInstances + "</InboundInstances></Inbound>"
+                + "<CSCVANSTransferSection><Inbound>" + defaults.Replace(VansUri, InboundUri) + "<InboundInstances>" + InboundInstances + "</InboundInstances></Inbound>"
                 + "<Outbound>" + defaults + "<DefaultRouting SenderType=\"ZZ\" SenderID=\"SENDER\" ReceiverType=\"ZZ\" ReceiverID=\"" + Customer + "\" />"
                 + "<OutboundInstances>" + OutboundInstances + "</OutboundInstances></Outbound></CSCVANSTransferSection></GARVANEXConfiguration>");
         }

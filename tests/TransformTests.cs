@@ -53,7 +53,8 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
                 run.Configure("", run.Instance("Out", "", Transformations(run, "Out",
                     "<Transformation Name=\"invoice\" RootNamespace=\"urn:order\" XslPath=\"" + Data + "order-to-invoice.xsl\" Validate=\"true\""
                     + " InclusionListPath=\"" + Data + "include.txt\" InclusionType=\"ZZ\" InclusionID=\"" + sender + "\""
-                    + " ExclusionListPath=\"" + Data + "exclude.txt\" ExclusionType=\"ZZ\" ExclusionID=\"" + sender + "\" />")));
+                    + " ExclusionListPath=\"" + Data + "exclude.txt\" ExclusionType=\"ZZ\" ExclusionID=\"" + sender + "\" />")),
+                    ServiceRun.DeadUri);
                 run.Drop("Out", "Input", "acme.xml", string.Format(Order, "ACME"));
                 run.Drop("Out", "Input", "bad.xml", string.Format(Order, "BADCO"));
                 run.Start();
