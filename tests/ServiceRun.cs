@@ -22,7 +22,6 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
         public static readonly string Home = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ServiceRun).Assembly.Location), ".."));
         public static readonly string Mailboxes = Path.Combine(Home, "mailboxes");
         private static readonly ServiceHost Vans = vans::TransferServiceStandIn.Program.Open(VansUri, Mailboxes);
-        private static int Runs;
 
         public readonly string Root;
         public readonly string Customer;
@@ -30,7 +29,6 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
 
         public ServiceRun()
         {
-            int run = Interlocked.Increment(ref Runs);
             Customer = "C" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Root = Path.Combine(Home, "run-" + Customer);
             foreach (string direction in new[] { "In", "Out" })

@@ -3,7 +3,6 @@ extern alias vans;
 namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
 {
     using System.IO;
-    using System.IO.Compression;
     using System.Linq;
     using System.ServiceModel;
     using Xunit;
