@@ -62,11 +62,11 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
         /// <summary>
         /// Writes GARVANEX.config: both sections log in as Customer at the VANS stand-in (inbound at
         /// InboundUri), and the outbound one routes to Customer's mailbox unless an instance says
-        /// otherwise.
+        /// otherwise. Both tick first after 2 s, then every Interval seconds.
         /// </summary>
-        public void Configure(string InboundInstances, string OutboundInstances, string InboundUri = VansUri)
+        public void Configure(string InboundInstances, string OutboundInstances, string InboundUri = VansUri, int Interval = 1)
         {
-            string defaults = "<Schedule Interval=\"1\" /><DefaultCustomerIdentification Type=\"ZZ\" Identification=\"" + Customer + "\" />"
+            string defaults = "<Schedule Interval=\"" + Interval + "\" /><DefaultCustomerIdentification Type=\"ZZ\" Identification=\"" + Customer + "\" />"
                 + "<DefaultSecurity Username=\"" + Customer + "\" Password=\"secret\" Domain=\"null\" /><DefaultURI>" + VansUri + "</DefaultURI>";
             WriteConfig("<?xml version=\"1.0\"?><GARVANEXConfiguration xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"System/GARVANEX.xsd\">"
                 + "<CSCVANSTransferSection><Inbound>" + defaults.Replace(VansUri, InboundUri) + "<InboundInstances>" + InboundInstances + "</InboundInstances></Inbound>"

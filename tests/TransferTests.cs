@@ -103,7 +103,8 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
         {
             using (ServiceRun run = new ServiceRun())
             {
-                run.Configure(run.Instance("In", ""), "");
+                // One tick only: the next comes a minute later.
+                run.Configure(run.Instance("In", ""), "", Interval: 60);
                 foreach (string name in new[] { "a.xml", "b.xml" })
                 {
                     File.WriteAllText(Path.Combine(run.Mailbox, name), "<Doc />");
