@@ -213,6 +213,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         public void FindDocuments()
         {
             TransferServiceClient client = new TransferServiceClient("BasicHttpBinding_ITransferService", mDestinationURI.OriginalString);
+            OperationContextScope scope = null;
 
             try
             {
@@ -227,7 +228,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                     basicHttpBinding.UseDefaultWebProxy = true;
                 }
                 string encodedCredentials = this.EncodeBasicAuthenticationCredentials(this.mUsername, this.mPassword);
-                OperationContextScope scope = new OperationContextScope(client.InnerChannel);
+                scope = new OperationContextScope(client.InnerChannel);
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
 
                 requestMessage.Headers[HttpRequestHeader.Authorization] = "Basic " + encodedCredentials;
@@ -319,6 +320,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 mErrorDescription = ex.Message;
 
                 client.Abort();
+            }
+            finally
+            {
+                if (scope != null)
+                {
+                    scope.Dispose();
+                }
             }
         }
 

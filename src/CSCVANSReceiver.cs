@@ -189,6 +189,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         public void Receive()
         {
             TransferServiceClient ClientProxy = new TransferServiceClient("BasicHttpBinding_ITransferService", mDestinationURI.OriginalString);
+            OperationContextScope Scope = null;
             try
             {
                 // Let's prepare the user name and password for the Basic Authentication process
@@ -215,7 +216,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 String EncodedCredentials = EncodeBasicAuthenticationCredentials(mUsername, mPassword);
 
                 // Put the Encoded Credentials in the HTTP Request Header
-                new OperationContextScope(ClientProxy.InnerChannel);
+                Scope = new OperationContextScope(ClientProxy.InnerChannel);
                 HttpRequestMessageProperty HTTPRequestProperty = new HttpRequestMessageProperty();
                 HTTPRequestProperty.Headers[System.Net.HttpRequestHeader.Authorization] = "Basic " + EncodedCredentials;
                 // The header is attached to the current operation context created just above, so
@@ -241,9 +242,10 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                 // The file name is the document ID resolved under the receiving directory, and
                 // FileMode.Create overwrites an existing file of the same name.
-                FileStream BinaryOut = new FileStream(GetReceivingPath(mReceivingDirectory, mDocumentID), FileMode.Create, FileAccess.Write);
-                BinaryOut.Write(DocumentData, 0, DocumentData.Length);
-                BinaryOut.Close();
+                using (FileStream BinaryOut = new FileStream(GetReceivingPath(mReceivingDirectory, mDocumentID), FileMode.Create, FileAccess.Write))
+                {
+                    BinaryOut.Write(DocumentData, 0, DocumentData.Length);
+                }
 
                 // Success is recorded only after the file is written, so a failed write leaves the
                 // earlier error fields to the catch blocks.
@@ -313,6 +315,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 mErrorType = ReceiveErrorType.NONRECOVERABLE_ERROR;
                 mErrorDescription = e.Message;
                 ClientProxy.Abort();
+            }
+            finally
+            {
+                if (Scope != null)
+                {
+                    Scope.Dispose();
+                }
             }
         }
 

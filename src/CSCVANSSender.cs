@@ -250,6 +250,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         public void Send()
         {
             TransferServiceClient client = new TransferServiceClient("BasicHttpBinding_ITransferService", mDestinationURI.OriginalString);
+            OperationContextScope scope = null;
 
             try
             {
@@ -272,7 +273,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 // as being placed in ClientCredentials. The header only takes effect for calls
                 // made while the OperationContextScope created below is current.
                 string encodedCredentials = EncodeBasicAuthenticationCredentials(this.mUsername, this.mPassword);
-                OperationContextScope scope = new OperationContextScope(client.InnerChannel);
+                scope = new OperationContextScope(client.InnerChannel);
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
 
                 requestMessage.Headers[HttpRequestHeader.Authorization] = "Basic " + encodedCredentials;
@@ -386,6 +387,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 mErrorDescription = ex.Message;
                 client.Abort();
             }
+            finally
+            {
+                if (scope != null)
+                {
+                    scope.Dispose();
+                }
+            }
         }
         #endregion Public Methods
 
@@ -399,12 +407,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         {
             // Reads the whole file into memory. A file of 2 GB or more overflows Convert.ToInt32.
             // A single Read is not guaranteed to fill the buffer.
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
-            byte[] data = new byte[fs.Length];
-            fs.Read(data, 0, Convert.ToInt32(fs.Length));
-            fs.Close();
+            using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
+            {
+                byte[] data = new byte[fs.Length];
+                fs.Read(data, 0, Convert.ToInt32(fs.Length));
 
-            return data;
+                return data;
+            }
         }
 
         internal static string EncodeBasicAuthenticationCredentials(string username, string password)

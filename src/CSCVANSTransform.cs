@@ -211,23 +211,25 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                         basicHttpBinding.UseDefaultWebProxy = true;
                     }
                     string encodedCredentials = CSCVANSSender.EncodeBasicAuthenticationCredentials(this.mUsername, this.mPassword);
-                    OperationContextScope scope = new OperationContextScope(client.InnerChannel);
-                    HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
-
-                    requestMessage.Headers[HttpRequestHeader.Authorization] = "Basic " + encodedCredentials;
-                    OperationContext.Current.OutgoingMessageProperties.Add(HttpRequestMessageProperty.Name, requestMessage);
-
-                    byte[] data = mOutputStream.ToArray();
-                    if (mDocumentCompression == "GZIP")
+                    using (new OperationContextScope(client.InnerChannel))
                     {
-                        data = CSCVANSSender.CompressGZIP(data, mDocumentID);
+                        HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
+
+                        requestMessage.Headers[HttpRequestHeader.Authorization] = "Basic " + encodedCredentials;
+                        OperationContext.Current.OutgoingMessageProperties.Add(HttpRequestMessageProperty.Name, requestMessage);
+
+                        byte[] data = mOutputStream.ToArray();
+                        if (mDocumentCompression == "GZIP")
+                        {
+                            data = CSCVANSSender.CompressGZIP(data, mDocumentID);
+                        }
+                        else if (mDocumentCompression == "ZIP")
+                        {
+                            data = CSCVANSSender.CompressZIP(data, mDocumentID);
+                        }
+                        mErrorDescription = client.ValidateDocument(this.mDocumentID, data, this.mDocumentMessageType,
+                            this.mDocumentFormat, this.mDocumentFormatType, this.mDocumentVersion, this.mDocumentCompression);
                     }
-                    else if (mDocumentCompression == "ZIP")
-                    {
-                        data = CSCVANSSender.CompressZIP(data, mDocumentID);
-                    }
-                    mErrorDescription = client.ValidateDocument(this.mDocumentID, data, this.mDocumentMessageType,
-                        this.mDocumentFormat, this.mDocumentFormatType, this.mDocumentVersion, this.mDocumentCompression);
                     client.Close();
                 }
 

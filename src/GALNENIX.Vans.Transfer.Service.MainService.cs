@@ -59,8 +59,9 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             // example, C:\Svc\System\Svc.exe becomes C:\Svc\ and then C:\Svc once the trailing
             // separator is trimmed. Every %InstallDir% macro and the config path depend on this
             // value, so moving the executable out of a folder whose path contains "System" changes
-            // all of them.
-            InstallDir = InstallDir.Remove(InstallDir.LastIndexOf(@"System"));
+            // all of them: the install folder is then the executable's own folder.
+            int SystemIndex = InstallDir.LastIndexOf(@"System");
+            InstallDir = SystemIndex < 0 ? Path.GetDirectoryName(InstallDir) : InstallDir.Remove(SystemIndex);
             char[] charsToTrim = { Path.DirectorySeparatorChar };
             if (InstallDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
@@ -1612,7 +1613,8 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
         /// <summary>
         /// Reads one TYPE:ID entry per non-blank line. The last colon becomes '#' and the line is
-        /// uppercased, so "zz:abc:12" is stored as "ZZ:ABC#12".
+        /// uppercased, so "zz:abc:12" is stored as "ZZ:ABC#12". A line without a colon keeps no '#'
+        /// and so matches nothing.
         /// </summary>
         public static List<string> GetExclusionList(string ExclusionListPath)
         {
@@ -1630,7 +1632,10 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                     {
                         int x = StringIn.LastIndexOf(':');
                         StringBuilder y = new StringBuilder(StringIn);
-                        y[x] = '#';
+                        if (x >= 0)
+                        {
+                            y[x] = '#';
+                        }
                         StringIn = y.ToString();
 
                         ReturnList.Add(StringIn.Trim().ToUpper());
@@ -1661,7 +1666,10 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                     {
                         int x = StringIn.LastIndexOf(':');
                         StringBuilder y = new StringBuilder(StringIn);
-                        y[x] = '#';
+                        if (x >= 0)
+                        {
+                            y[x] = '#';
+                        }
                         StringIn = y.ToString();
 
                         ReturnList.Add(StringIn.Trim().ToUpper());

@@ -23,7 +23,10 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             // Sets the current directory so the configuration tool starts in the install folder
             // and can find its files by relative path.
             System.IO.Directory.SetCurrentDirectory(path);
-            System.Diagnostics.Process p = System.Diagnostics.Process.Start(System.IO.Path.Combine(path, "CSCVANSTransferConfig.exe"));
+            // Disposing the Process releases its handle only; the configuration tool runs on.
+            using (System.Diagnostics.Process.Start(System.IO.Path.Combine(path, "CSCVANSTransferConfig.exe")))
+            {
+            }
         }
     }
 }

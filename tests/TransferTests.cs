@@ -118,5 +118,37 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
                 Assert.False(run.Logged(201), run.Log);
             }
         }
+
+        [Fact]
+        public void EachCallEndsItsOperationContextScope()
+        {
+            using (ServiceRun run = new ServiceRun())
+            {
+                System.Uri vans = new System.Uri(ServiceRun.VansUri);
+                OperationContext before = OperationContext.Current;
+                run.Drop("Out", "Input", "order.xml", string.Format(Order, "R1"));
+                CSCVANSSender sender = new CSCVANSSender(vans) { FileFullPath = Path.Combine(run.Dir("Out", "Input"), "order.xml"), DocumentID = "order.xml", ReceiverID = run.Customer };
+                sender.Send();
+                Assert.Same(before, OperationContext.Current);
+
+                CSCVANSFindDocuments finder = new CSCVANSFindDocuments(vans) { CustomerID = run.Customer, Extension = "*.xml" };
+                finder.FindDocuments();
+                Assert.Same(before, OperationContext.Current);
+
+                // The second download fails: the document has gone from the mailbox.
+                foreach (int code in new[] { 0, 3 })
+                {
+                    CSCVANSReceiver receiver = new CSCVANSReceiver(vans) { ReceivingDirectory = run.Dir("In", "Input"), DocumentID = "order.xml", CustomerID = run.Customer };
+                    receiver.Receive();
+                    Assert.Equal(code, receiver.ErrorCode);
+                    Assert.Same(before, OperationContext.Current);
+                }
+
+                CSCVANSTransform transform = new CSCVANSTransform() { FileFullPath = Path.Combine(run.Dir("In", "Input"), "order.xml"), XSLPath = Path.Combine(ServiceRun.Home, "System", "data", "order-to-invoice.xsl"), Validate = true, DestinationURI = vans, DocumentID = "order.xml", DocumentMessageType = "XML" };
+                transform.Transform();
+                Assert.Equal(0, transform.ErrorCode);
+                Assert.Same(before, OperationContext.Current);
+            }
+        }
     }
 }

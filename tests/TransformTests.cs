@@ -69,6 +69,27 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service.Tests
         }
 
         [Fact]
+        public void InboundTransformationValidatesWithTheInboundDefaults()
+        {
+            using (ServiceRun run = new ServiceRun())
+            {
+                System.Net.IWebProxy before = System.Net.WebRequest.DefaultWebProxy;
+                run.Configure(run.Instance("In", "", Transformations(run, "In",
+                    "<Transformation RootNamespace=\"urn:order\" XslPath=\"" + Data + "order-to-invoice.xsl\" Validate=\"true\" />")), "");
+                // An outbound default proxy, which the inbound side must not set as the default
+                // web proxy. Mono never proxies the VANS stand-in on 127.0.0.1.
+                string config = Path.Combine(ServiceRun.Home, "GARVANEX.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<DefaultRouting", "<DefaultProxy URI=\"" + ServiceRun.DeadUri + "\" /><DefaultRouting"));
+                File.WriteAllText(Path.Combine(run.Mailbox, "in.xml"), string.Format(Order, "IN"));
+                run.Start();
+
+                Assert.Equal(string.Format(Invoice, "IN"), Exists(run, "In", "Processed", "in.xml"));
+                Assert.Contains("is valid XML", run.Log);
+                Assert.Same(before, System.Net.WebRequest.DefaultWebProxy);
+            }
+        }
+
+        [Fact]
         public void RefusedValidationAndFailingXsltSendTheFileToError()
         {
             using (ServiceRun run = new ServiceRun())
