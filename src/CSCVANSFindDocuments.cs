@@ -233,8 +233,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                 requestMessage.Headers[HttpRequestHeader.Authorization] = "Basic " + encodedCredentials;
                 OperationContext.Current.OutgoingMessageProperties.Add(HttpRequestMessageProperty.Name, requestMessage);
-                DocumentsType documents = null;
-                documents = client.FindDocuments(this.mCustomerType, this.mCustomerID, this.mClientVersion,
+                DocumentsType documents = client.FindDocuments(this.mCustomerType, this.mCustomerID, this.mClientVersion,
                     this.mDocumentMessageType, this.mDocumentFormat, this.mDocumentFormatType, this.mDocumentVersion, this.mExtension);
                 // The result depends on the DocumentsFound flag, not on the array. A null
                 // Documents array while the flag is true would land in the catch-all with code 99.

@@ -356,7 +356,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             // according to http://tools.ietf.org/html/rfc2617#section-2, non-ISO-8859-1 
             // (ASCII) credentials should be replaced by '?' prior to encoding to produce
             // a Base64 string
-            byte[] CredentialsByteArray = ConcatenatedCredentials.Select(c => c > 127 ? (byte)63 : (byte)c).ToArray();
+            byte[] CredentialsByteArray = ConcatenatedCredentials.Select(c => c > 127 ? (byte)'?' : (byte)c).ToArray();
 
             return Convert.ToBase64String(CredentialsByteArray);
         }

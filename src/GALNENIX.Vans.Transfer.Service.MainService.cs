@@ -50,7 +50,6 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             }
 
             Assembly ExecutingAssembly = Assembly.GetExecutingAssembly();
-            AssemblyName CurrentAssembly = ExecutingAssembly.GetName();
 
             ClientVersion = ExecutingAssembly.FullName + ", OSType=" + OSType;
 
@@ -138,7 +137,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                         // A timer is created only when at least one instance exists. The handlers
                         // dereference this field, so it must not be null whenever its Elapsed
                         // handler is attached.
-                        MainInboundTimer = new System.Timers.Timer(); ;
+                        MainInboundTimer = new System.Timers.Timer();
 
                         // Timer initialized with interval 2 sec.
                         // This will be overridden at the end of the timer event processing.
@@ -218,7 +217,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                     if (myConfiguration.CSCVANSTransferSection.Outbound.OutboundInstances.GetLength(0) >= 1)
                     {
-                        MainOutboundTimer = new System.Timers.Timer(); ;
+                        MainOutboundTimer = new System.Timers.Timer();
 
                         // Timer initialized with interval 2 sec.
                         // This will be overridden at the end of the timer event processing.
@@ -835,7 +834,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
             {
                 case CSCVANSFindDocuments.FindDocumentsErrorType.SUCCESS:
                     FileNameList = CSCVANSInstance.FileNameList;
-                    MakeLogEntry(202, 1, TraceEventType.Information, @"" + FileNameList.Count + @" file(s) discovered for Inbound Instance: " + Instance.Name + ". MessageID: na, Error Code: " + CSCVANSInstance.ErrorCode + ", Error Description: " + CSCVANSInstance.ErrorDescription, "Inbound Files Discovered");
+                    MakeLogEntry(202, 1, TraceEventType.Information, FileNameList.Count + @" file(s) discovered for Inbound Instance: " + Instance.Name + ". MessageID: na, Error Code: " + CSCVANSInstance.ErrorCode + ", Error Description: " + CSCVANSInstance.ErrorDescription, "Inbound Files Discovered");
                     break;
                 case CSCVANSFindDocuments.FindDocumentsErrorType.RECOVERABLE_ERROR:
                     MakeLogEntry(502, 1, TraceEventType.Warning, "File(s) discovered unsuccessfully with a recoverable error for Inbound Instance: " + Instance.Name + @". MessageID: na, Error Code: " + CSCVANSInstance.ErrorCode + ", Error Description: " + CSCVANSInstance.ErrorDescription, "Inbound Recoverable Discovery Error");

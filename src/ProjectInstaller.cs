@@ -18,7 +18,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         public override void Commit(System.Collections.IDictionary savedState)
         {
             base.Commit(savedState);
-            string path = @Context.Parameters["TargetDir"];
+            string path = Context.Parameters["TargetDir"];
 
             // Sets the current directory so the configuration tool starts in the install folder
             // and can find its files by relative path.
