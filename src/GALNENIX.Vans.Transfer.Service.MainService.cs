@@ -1629,13 +1629,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                     if (StringIn.Trim() != "")
                     {
-                        int x = StringIn.LastIndexOf(':');
-                        StringBuilder y = new StringBuilder(StringIn);
-                        if (x >= 0)
+                        int ColonIndex = StringIn.LastIndexOf(':');
+                        StringBuilder Line = new StringBuilder(StringIn);
+                        if (ColonIndex >= 0)
                         {
-                            y[x] = '#';
+                            Line[ColonIndex] = '#';
                         }
-                        StringIn = y.ToString();
+                        StringIn = Line.ToString();
 
                         ReturnList.Add(StringIn.Trim().ToUpper());
                     }
@@ -1663,13 +1663,13 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
 
                     if (StringIn.Trim() != "")
                     {
-                        int x = StringIn.LastIndexOf(':');
-                        StringBuilder y = new StringBuilder(StringIn);
-                        if (x >= 0)
+                        int ColonIndex = StringIn.LastIndexOf(':');
+                        StringBuilder Line = new StringBuilder(StringIn);
+                        if (ColonIndex >= 0)
                         {
-                            y[x] = '#';
+                            Line[ColonIndex] = '#';
                         }
-                        StringIn = y.ToString();
+                        StringIn = Line.ToString();
 
                         ReturnList.Add(StringIn.Trim().ToUpper());
                     }
@@ -1790,11 +1790,11 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
         /// </summary>
         public static string GetRootNamespace(string CurrentPath)
         {
-            using (XmlReader xtr2 = XmlReader.Create(CurrentPath))
+            using (XmlReader Reader = XmlReader.Create(CurrentPath))
             {
-                xtr2.MoveToContent();
+                Reader.MoveToContent();
 
-                return xtr2.LookupNamespace(xtr2.Prefix);
+                return Reader.LookupNamespace(Reader.Prefix);
             }
         }
 
@@ -2019,22 +2019,22 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 XPathNavigator nav = doc.CreateNavigator();
 
                 // Evaluate the result which is stored in an object variable because the result can be a node set or these built-in XPath variable types - string, number or Boolean.
-                object _object = nav.Evaluate(InstanceValue.Replace("xpath:", ""));
+                object XPathResult = nav.Evaluate(InstanceValue.Replace("xpath:", ""));
 
                 // if the value from the xpath expression is a XPathNode containing a collection of candidate nodes, then take the first node which should contain the required text
-                if (_object is XPathNodeIterator)
+                if (XPathResult is XPathNodeIterator)
                 {
                     // type cast the XPathNodeIterator for accessing the position element and MoveNext() methods 
-                    XPathNodeIterator _iterator = _object as XPathNodeIterator;
+                    XPathNodeIterator Nodes = XPathResult as XPathNodeIterator;
 
                     // if there are any nodes in the collection, take the first node value
-                    if (_iterator.Count > 0)
+                    if (Nodes.Count > 0)
                     {
                         // Only the first node's text is used, even when the expression selects
                         // several nodes.
-                        while (_iterator.MoveNext())
+                        while (Nodes.MoveNext())
                         {
-                            InstanceValue = _iterator.Current.Value;
+                            InstanceValue = Nodes.Current.Value;
                             break;
                         }
                     }
@@ -2049,7 +2049,7 @@ namespace Garvanex.WebEdi.Vans.Transfer.Service
                 {
                     // Otherwise just get the string representation of the other built-in variables such as number, string, or Boolean types.
 
-                    InstanceValue = _object.ToString();
+                    InstanceValue = XPathResult.ToString();
                 }
             }
 
